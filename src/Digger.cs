@@ -76,7 +76,7 @@ public class Digger : MonoBehaviour {
 		remainingOilPercentage = 1;
         // With both levels at 1, maxLevel is 1 and each frame drains 0.015, so the oil lasts about
         // 67 frames. The 0.00001 floor keeps the drain above zero.
-        float maxLevel = (UpgradeManager.instance.UPGRADE_1_LEVEL + UpgradeManager.instance.UPGRADE_2_LEVEL) / 2;
+        float maxLevel = (UpgradeManager.instance.UPGRADE_1_LEVEL + UpgradeManager.instance.UPGRADE_2_LEVEL) / 2f;
         decreaseOilPercentage = 0.015f / maxLevel;
         decreaseOilPercentage = Mathf.Max(decreaseOilPercentage, 0.00001f);
 
