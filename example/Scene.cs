@@ -106,7 +106,8 @@ public class Scene
         return button;
     }
 
-    public static bool ShowsGold(Cube cube) => Enumerable.Range(0, 11).Any(i => ((GameObject)typeof(Cube).GetField("gold_" + i).GetValue(cube)).activeSelf);
+    /// <summary>The numbers of the gold markers that the box shows.</summary>
+    public static int[] ShownMarkers(Cube cube) => Enumerable.Range(0, 11).Where(i => ((GameObject)typeof(Cube).GetField("gold_" + i).GetValue(cube)).activeSelf).ToArray();
 
     /// <summary>What the screen shows, as plain lines.</summary>
     public string Screen()
@@ -118,7 +119,7 @@ public class Scene
         lines.Add("sound icon: " + (sound.soundOnGo.activeInHierarchy ? "on" : "off"));
         var p = digger.transform.position;
         var boxes = Object.FindObjectsOfType<Cube>();
-        lines.Add($"camera: digger at ({p.x:F2}, {p.y:F2}), {boxes.Length} boxes stand, {boxes.Count(ShowsGold)} show gold, lane arrows {(digger.arrows.activeSelf ? "shown" : "hidden")}");
+        lines.Add($"camera: digger at ({p.x:F2}, {p.y:F2}), {boxes.Length} boxes stand, {boxes.Count(b => ShownMarkers(b).Length > 0)} show gold, lane arrows {(digger.arrows.activeSelf ? "shown" : "hidden")}");
         return string.Join(Environment.NewLine, lines);
     }
 }

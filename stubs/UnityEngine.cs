@@ -63,7 +63,7 @@ namespace UnityEngine
         /// <summary>The active behaviours of that type in the running scene.</summary>
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Engine.behaviours.OfType<T>().Where(b => (b as Component).gameObject.activeInHierarchy).ToArray();
+            return Engine.Live().OfType<T>().ToArray();
         }
     }
 
@@ -347,7 +347,7 @@ namespace UnityEngine
                 colliders.Add(collider);
         }
 
-        static MonoBehaviour[] Live() => behaviours.Where(b => b.gameObject.activeInHierarchy).ToArray();
+        internal static MonoBehaviour[] Live() => behaviours.Where(b => b.gameObject.activeInHierarchy).ToArray();
 
         static MethodInfo Method(Type type, string name)
         {

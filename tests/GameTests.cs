@@ -216,12 +216,12 @@ public class Rules : GameTest
             foreach (var cube in cubes)
             {
                 cube.showASecret();
-                var shown = Enumerable.Range(0, 11).Where(i => ((GameObject)typeof(Cube).GetField("gold_" + i).GetValue(cube)).activeSelf).ToArray();
+                var shown = Scene.ShownMarkers(cube);
                 Assert.True(shown.Length <= 1);
                 Assert.All(shown, i => Assert.Contains(i, cube.posOfCube <= 4 ? shallow : deep));
             }
-            Assert.Contains(cubes, Scene.ShowsGold);
-            Assert.Contains(cubes, c => !Scene.ShowsGold(c));
+            Assert.Contains(cubes, c => Scene.ShownMarkers(c).Length > 0);
+            Assert.Contains(cubes, c => Scene.ShownMarkers(c).Length == 0);
         }
     }
 
