@@ -24,10 +24,10 @@ public class Digger : MonoBehaviour {
 	}
 	
 	void Update () {
-		// Oil drops by decreaseOilPercentage once per frame, while descent speed is scaled by
+		// Oil drops by decreaseOilPercentage every 1/60 s; like the descent speed, it is scaled by
 		// deltaTime.
 		if (isFinishedDigging==false && remainingOilPercentage>=0) {
-			remainingOilPercentage -= decreaseOilPercentage;
+			remainingOilPercentage -= decreaseOilPercentage * 60 * Time.deltaTime;
 			GameManager.instance.setProgressBarPercentage (remainingOilPercentage);
 			
 			// Empty oil turns the digger upward and stops the machine sound.
@@ -74,8 +74,8 @@ public class Digger : MonoBehaviour {
 		CanetisAmet.exemple.playMachineSound ();
 		transform.position = new Vector3 (0, 1.5f, 0);
 		remainingOilPercentage = 1;
-        // With both levels at 1, maxLevel is 1 and each frame drains 0.015, so the oil lasts about
-        // 67 frames. The 0.00001 floor keeps the drain above zero.
+        // With both levels at 1, maxLevel is 1 and each 1/60 s drains 0.015, so the oil lasts about
+        // 67/60 s. The 0.00001 floor keeps the drain above zero.
         float maxLevel = (UpgradeManager.instance.UPGRADE_1_LEVEL + UpgradeManager.instance.UPGRADE_2_LEVEL) / 2f;
         decreaseOilPercentage = 0.015f / maxLevel;
         decreaseOilPercentage = Mathf.Max(decreaseOilPercentage, 0.00001f);

@@ -212,7 +212,7 @@ public class UpgradeManager : MonoBehaviour
 
     /// <summary>
     /// A flat rate at low levels. Level 6 or below earns 0.0088194 × 86400 = 762 a day, and levels
-    /// 7 to 9 earn 960 a day.
+    /// 7 to 9 earn 960 a day. From level 10 a day earns the third upgrade's price.
     /// </summary>
     public double getIdleWinningForOneSecond()
     {
@@ -226,7 +226,7 @@ public class UpgradeManager : MonoBehaviour
         }
         else
         {
-            return getUpgradeValue(UPGRADE_3_LEVEL + 1) / 86400d;
+            return getUpgradeValue(3) / 86400d;
         }
     }
 
@@ -269,10 +269,10 @@ public class UpgradeManager : MonoBehaviour
     }
 
 	public int GetMeter(){
-		return getDisplayValue (1);
+		return getDisplayValue (2);
 	}
 
 	public int GetFishCapacity(){
-		return getDisplayValue (2);
+		return getDisplayValue (1);
 	}
 }

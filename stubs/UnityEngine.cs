@@ -264,13 +264,13 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The player's frame loop, as Unity runs a loaded scene, at a fixed 60 frames a second of game time.
+    /// The player's frame loop, as Unity runs a loaded scene, at 60 frames a second of game time unless a
+    /// device's other rate is set.
     /// </summary>
     public static class Engine
     {
-        internal const float frameTime = 1 / 60f;
-        internal static int frame;
-        internal static double time => frame * (double)frameTime;
+        public static float frameTime = 1 / 60f;
+        internal static double time;
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly List<Routine> routines = new List<Routine>();
@@ -296,7 +296,8 @@ namespace UnityEngine
             timers.Clear();
             keys.Clear();
             touching.Clear();
-            frame = 0;
+            time = 0;
+            frameTime = 1 / 60f;
             Camera.main = null;
         }
 
@@ -316,7 +317,7 @@ namespace UnityEngine
         /// </summary>
         public static void Frame()
         {
-            frame++;
+            time += frameTime;
             foreach (var b in Live().Where(b => !b.awoken))
             {
                 b.awoken = true;

@@ -37,7 +37,7 @@ public abstract class GameTest : IDisposable
 
     protected static void Wait(double seconds)
     {
-        for (int i = 0; i < Math.Round(seconds * 60); i++)
+        for (int i = 0; i < Math.Round(seconds / Engine.frameTime); i++)
             Engine.Frame();
     }
 
@@ -243,7 +243,8 @@ public class Rules : GameTest
     [InlineData(6, 762)]
     [InlineData(7, 960)]
     [InlineData(9, 960)]
-    public void IdleIncomeIsFlatUpToLevelNine(int level, double perDay)
+    [InlineData(10, 4600)]
+    public void IdleIncomeIsFlatUpToLevelNineThenThePrice(int level, double perDay)
     {
         scene.upgradeManager.UPGRADE_3_LEVEL = level;
         Assert.Equal(perDay, Math.Round(scene.upgradeManager.getIdleWinningForOneSecond() * 86400), 6);
@@ -278,16 +279,17 @@ public class Rules : GameTest
     }
 
     [Theory]
-    [InlineData(1, 1, 0.015f)]
-    [InlineData(2, 1, 0.010f)]
-    [InlineData(3, 3, 0.005f)]
-    public void OilDrainsByTheAverageOfTheTwoLevels(int level1, int level2, float perFrame)
+    [InlineData(1, 1, 0.015f, 60)]
+    [InlineData(2, 1, 0.010f, 60)]
+    [InlineData(3, 3, 0.005f, 120)]
+    public void OilDrainsByTheAverageOfTheTwoLevelsAtAnyFrameRate(int level1, int level2, float perSixtieth, int framesASecond)
     {
         scene.upgradeManager.UPGRADE_1_LEVEL = level1;
         scene.upgradeManager.UPGRADE_2_LEVEL = level2;
+        Engine.frameTime = 1f / framesASecond;
         Click("dig middle");
-        Wait(9 / 60.0);
-        Assert.Equal(1 - 10 * perFrame, scene.gameManager.progressBar.fillAmount, 4);
+        Wait(1 / 6.0 - Engine.frameTime);
+        Assert.Equal(1 - 10 * perSixtieth, scene.gameManager.progressBar.fillAmount, 4);
     }
 
     [Fact]
